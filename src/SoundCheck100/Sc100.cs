@@ -47,4 +47,19 @@ namespace SoundCheck100
         void Quit();
     }
     #endregion
+    #region Interface Application
+    [ComImport]
+    [Guid("4E68B627-714D-4233-B145-66113D6DFE84")]
+    [CoClass(typeof(ApplicationClass))]
+    public interface Application : _Application
+    {
+    }
+    #endregion
+    #region Class ApplicationClass
+    [ComImport]
+    [Guid("FF1F3FB8-90FC-4527-A406-D79561591975")]
+    public class ApplicationClass
+    {
+    }
+    #endregion
 }

@@ -50,4 +50,19 @@ namespace SoundCheck160
         void Quit();
     }
     #endregion
+    #region Interface Application
+    [ComImport]
+    [Guid("2A865D1F-E28C-4999-A3F2-D478F37A7184")]
+    [CoClass(typeof(ApplicationClass))]
+    public interface Application : _Application
+    {
+    }
+    #endregion
+    #region Class ApplicationClass
+    [ComImport]
+    [Guid("E418D24F-0340-4128-AD9B-AC45EBE66EC8")]
+    public class ApplicationClass
+    {
+    }
+    #endregion
 }

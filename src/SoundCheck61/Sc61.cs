@@ -47,4 +47,19 @@ namespace SoundCheck61
         void Quit();
     }
     #endregion
+    #region Interface Application
+    [ComImport]
+    [Guid("4BED96AA-44B3-42C1-8CC1-E2BFAC3BB210")]
+    [CoClass(typeof(ApplicationClass))]
+    public interface Application : _Application
+    {
+    }
+    #endregion
+    #region Class ApplicationClass
+    [ComImport]
+    [Guid("24BCABEF-48B4-4337-BE73-18CA42438045")]
+    public class ApplicationClass
+    {
+    }
+    #endregion
 }
