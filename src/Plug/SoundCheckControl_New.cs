@@ -304,8 +304,8 @@ namespace Plug
         {
             if (!this.SendCommand("run"))
             {
-                // Unlike Run, waits one second before the retry, and always reads rows from index
-                // 0 with no header offset for any version.
+                // Unlike Run, waits one second before the retry; like Run, it reads step i at row
+                // i + 2 for the newest version, past its two header rows.
                 System.Threading.Thread.Sleep(1000);
 
                 if (!this.SendCommand("run"))
@@ -319,7 +319,7 @@ namespace Plug
 
             for (int i = 0; i < this.stepResultList.Count; i++)
             {
-                string[] results = rows[i].Split(new char[] { '\t' });
+                string[] results = rows[this.vi160 != null ? i + 2 : i].Split(new char[] { '\t' });
 
                 if (results.Count() >= 3)
                 {

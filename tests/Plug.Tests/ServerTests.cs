@@ -113,10 +113,12 @@ namespace Plug.Tests
             Assert.Equal("kept", kept.LimitMaxMinInfo);
         }
 
-        [Fact]
-        public void RunInThreadGivesResultsOnceFinished()
+        [Theory]
+        [InlineData("6.1")]
+        [InlineData("16.0")]
+        public void RunInThreadGivesResultsOnceFinished(string version)
         {
-            this.Connect("6.1");
+            this.Connect(version);
             Assert.True(this.control.OpenSqc(this.sequencePath));
             Assert.False(this.control.IsRunFinishInThread());
 
