@@ -30,6 +30,7 @@ namespace SoundCheck
             string verb = space < 0 ? command : command.Substring(0, space);
             string argument = space < 0 ? string.Empty : command.Substring(space + 1);
 
+            Curve named = this.sequence == null ? null : this.sequence.Curves.FirstOrDefault(c => c.Name == argument);
             StringBuilder table = new StringBuilder();
             bool success = true;
 
@@ -82,20 +83,18 @@ namespace SoundCheck
                     table.Append(curve.Name + "\r\n");
                 }
             }
-            else if (verb == "curve" && this.sequence != null && this.sequence.Curves.Any(c => c.Name == argument))
+            else if (verb == "curve" && named != null)
             {
-                Curve curve = this.sequence.Curves.First(c => c.Name == argument);
-
-                table.Append("N points\t" + curve.X.Length + "\r\n");
-                for (int i = 0; i < curve.X.Length; i++)
+                table.Append("N points\t" + named.X.Length + "\r\n");
+                for (int i = 0; i < named.X.Length; i++)
                 {
-                    table.Append(Text(curve.X[i]) + "\t" + Text(curve.Y[i]) + "\t" + Text(curve.Z[i]) + "\r\n");
+                    table.Append(Text(named.X[i]) + "\t" + Text(named.Y[i]) + "\t" + Text(named.Z[i]) + "\r\n");
                 }
 
                 // Copies, since the caller rounds the arrays it is given in place.
-                values[slot("Xdatapoints")] = curve.X.Clone();
-                values[slot("Ydatapoints")] = curve.Y.Clone();
-                values[slot("Zdatapoints")] = curve.Z.Clone();
+                values[slot("Xdatapoints")] = named.X.Clone();
+                values[slot("Ydatapoints")] = named.Y.Clone();
+                values[slot("Zdatapoints")] = named.Z.Clone();
             }
             else
             {
