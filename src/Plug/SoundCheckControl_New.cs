@@ -7,7 +7,7 @@ namespace Plug
 {
     /// <summary>
     /// Wraps one connection to the automation server of one of three program versions; Init must
-    /// succeed before any command is sent, and only one version's fields are set at a time.
+    /// succeed before any command is sent, and only one version's VI is set at a time.
     /// </summary>
     public class SoundCheckControl_New
     {
@@ -73,16 +73,17 @@ namespace Plug
         // 释放申请的内存
         public void Dispose()
         {
-            // Only the first connected version is quit; Init sets at most one of the three.
+            // Every version Init created is quit: one whose VI lookup failed stays set beside the
+            // newer one that Init fell through to and that is in use.
             if (this.sc61 != null)
             {
                 this.sc61.Quit();
             }
-            else if (this.sc100 != null)
+            if (this.sc100 != null)
             {
                 this.sc100.Quit();
             }
-            else if (this.sc160 != null)
+            if (this.sc160 != null)
             {
                 this.sc160.Quit();
             }
