@@ -30,7 +30,7 @@ namespace Plug
         /// <summary>
         /// Kept so IsRunFinishInThread can tell whether the background run has ended.
         /// </summary>
-        private System.Threading.Thread openThd;
+        private System.Threading.Thread runThread;
 
         // 开启线程
         public bool RunInThread()
@@ -40,10 +40,9 @@ namespace Plug
             bool res = false;
             try
             {
-                System.Threading.ThreadStart openCallBack = RunN;
-                openThd = new System.Threading.Thread(openCallBack);
-                openThd.IsBackground = true;
-                openThd.Start();
+                runThread = new System.Threading.Thread(RunN);
+                runThread.IsBackground = true;
+                runThread.Start();
 
                 res = true;
             }
@@ -62,9 +61,9 @@ namespace Plug
         {
             // False when no thread was ever started, so a caller polling before RunInThread waits
             // rather than reading empty results.
-            if (openThd != null)
+            if (runThread != null)
             {
-                return !openThd.IsAlive;
+                return !runThread.IsAlive;
             }
 
             return false;
