@@ -216,10 +216,10 @@ namespace Plug
 
                 string table = this.GetTable();
 
-                string[] tables = table.Split(new char[]{'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
+                string[] rows = table.Split(new char[]{'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
 
                 Console.WriteLine("-----------------------------open sqc-----------------------------");
-                foreach (string row in tables)
+                foreach (string row in rows)
                 {
                     Console.WriteLine(row);
                     // Each row is expected to hold output channel, input channel, category and
@@ -390,13 +390,13 @@ namespace Plug
         public void GetStepResult(string stepName, ref Step_Result stepResult)
         {
             // No match leaves stepResult unchanged; with duplicate names the last match wins.
-            foreach (Step_Result result1 in this.stepResultList)
+            foreach (Step_Result result in this.stepResultList)
             {
-                if (result1.name == stepName)
+                if (result.name == stepName)
                 {
-                    stepResult.IsPass = result1.IsPass;
-                    stepResult.LimitMaxMinInfo = result1.LimitMaxMinInfo;
-                    stepResult.Margin = result1.Margin;
+                    stepResult.IsPass = result.IsPass;
+                    stepResult.LimitMaxMinInfo = result.LimitMaxMinInfo;
+                    stepResult.Margin = result.Margin;
                 }
             }
         }
@@ -469,9 +469,9 @@ namespace Plug
             string table = this.GetTable();
 
             string[] rows = table.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string a in rows)
+            foreach (string curveName in rows)
             {
-                curveNameList.Add(a);
+                curveNameList.Add(curveName);
             }
             
             return true;
@@ -481,11 +481,11 @@ namespace Plug
         public void GetLimStepNameList(List<string> limStepNameList)
         {
             limStepNameList.Clear();
-            foreach (Step_Info stepInfo1 in this.stepInfoList)
+            foreach (Step_Info stepInfo in this.stepInfoList)
             {
-                if (stepInfo1.Category == "Lim")
+                if (stepInfo.Category == "Lim")
                 {
-                    limStepNameList.Add(stepInfo1.Name);
+                    limStepNameList.Add(stepInfo.Name);
                 }
             }
         }
