@@ -132,10 +132,7 @@ namespace Plug
 
                         // This version needs a full path to the VI, built from the install
                         // directory and app name, where the older ones accept the bare file name.
-                        string sqcDir = this.sc160.ApplicationDirectory;
-                        string appName = this.sc160.AppName;
-
-                        vi = sqcDir + "\\" + appName + "\\System\\Program VIs\\ControlSC.vi";
+                        vi = this.sc160.ApplicationDirectory + "\\" + this.sc160.AppName + "\\System\\Program VIs\\ControlSC.vi";
                         this.vi160 = this.sc160.GetVIReference(vi, null, null, null);
                     }
                     catch (Exception ex)
